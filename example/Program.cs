@@ -3,78 +3,58 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Xml.Serialization;
 using UnityEngine;
 
 static class Program
 {
-	static string Date(AchievementDaWindci a) => a.bAchieved ? "achieved " + a.m_dateTime.ToString("u") : "not achieved";
+	static void Say(string job, string text) => Console.WriteLine($"{job} t={Time.time:F1} {text}");
+	static string State(AchievementDaWindci a) => a.strID() + (a.bAchieved ? " achieved " + a.m_dateTime.ToString("u") : " not achieved");
 
 	static void Main()
 	{
 		Scene scene = new Scene();
-		Console.WriteLine($"J9 start: GameCircle ready {AGSClient.IsServiceReady()}, {PlayerProfile.m_arrayAchievements.Length} achievements, saved distance {PlayerProfile.m_fTotalDistance}");
-		foreach (AchievementDaWindci a in PlayerProfile.m_arrayAchievements)
-			Console.WriteLine($"J1 restored {a.strID()}: {Date(a)}");
+		Say("J9", $"GameCircle ready {AGSClient.IsServiceReady()}, saved distance {PlayerProfile.m_fTotalDistance}");
+		foreach (AchievementDaWindci a in PlayerProfile.m_arrayAchievements) Say("J1", "restored " + State(a));
 
 		// Play: the run's counters, and the player walks into the turret's trigger.
-		InGameStats.m_fTotalDistance = 60;
-		InGameStats.m_fTotalTornados = 3;
-		InGameStats.m_fTotalWind = 6;
-		PlayerProfile.m_iStars = 3;
+		(InGameStats.m_fTotalDistance, InGameStats.m_fTotalTornados, InGameStats.m_fTotalWind, PlayerProfile.m_iStars) = (60, 3, 6, 3);
 		scene.turretObject.SendMessage("OnTriggerEnter", scene.playerCollider);
-		Bullet[] bullets = scene.bullets;
-		bool noticeShown = false;
+		Transform grid = scene.achievementMenu.m_uigrid.transform, player = scene.player.transform;
+		bool shown = false;
 		for (int frame = 1; frame <= 90; frame++)
 		{
 			Engine.Step(0.1f);
-			if (frame == 1)
+			for (int i = 0; frame == 1 && i < grid.childCount; i++)
 			{
-				Transform grid = scene.achievementMenu.m_uigrid.transform;
-				for (int i = 0; i < grid.childCount; i++)
-				{
-					AchievementUI r = grid.GetChild(i).GetComponent<AchievementUI>();
-					Console.WriteLine($"J2 row {i}: {r.m_uilabelTitle.text} | {r.m_uilabelDescription.text} | {r.m_uilabelPoints.text} | icon {r.m_uispriteIcon.spriteName} {r.m_uispriteIcon.transform.localScale} {r.m_uispriteIcon.color}");
-				}
-				Console.WriteLine($"J7 viewport camera rect {scene.viewport.camera.rect}, size {scene.viewport.camera.orthographicSize}");
+				AchievementUI row = grid.GetChild(i).GetComponent<AchievementUI>();
+				Say("J2", $"row {row.m_uilabelTitle.text} | {row.m_uilabelDescription.text} | {row.m_uilabelPoints.text} | icon {row.m_uispriteIcon.transform.localScale} {row.m_uispriteIcon.color}");
 			}
-			if (scene.notice.activeSelf != noticeShown)
+			if (frame == 1) Say("J7", $"viewport camera rect {scene.viewport.camera.rect}, size {scene.viewport.camera.orthographicSize}");
+			if (frame == 10) Say("J3", $"totals {PlayerProfile.m_fTotalDistance} m, {PlayerProfile.m_iTotalTornados} tornados, {PlayerProfile.m_iTotalWind} wind, {PlayerProfile.m_iTotalStars} stars; reached {string.Join(", ", PlayerProfile.m_arrayAchievements.Where(a => a.bAchieved).Select(a => a.strID()))}; saved {File.GetLastWriteTime(Application.persistentDataPath + "/PlayerProfile.xml"):T}");
+			if (scene.notice.activeSelf != shown) Say("J4", $"notice {((shown = scene.notice.activeSelf) ? "shown" : "hidden")}: {scene.update.m_uiLabelAchievementTitle.text} - {scene.update.m_uiLabelAchievementDescription.text}");
+			if (frame % 5 == 0 && frame <= 65) Say("J5", $"cannon pitch {scene.turret.m_transCannon.localEulerAngles.x:F0}, bullets at {string.Join(" ", scene.bullets.Select(b => b.gameObject.activeSelf ? b.transform.position + "" : "-"))}");
+			foreach (Bullet bullet in scene.bullets.Where(b => b.gameObject.activeSelf && (b.transform.position - player.position).magnitude < 0.5f))
 			{
-				noticeShown = scene.notice.activeSelf;
-				Console.WriteLine($"J4 t={Time.time:F1} notice {(noticeShown ? "shown" : "hidden")}: {scene.update.m_uiLabelAchievementTitle.text} - {scene.update.m_uiLabelAchievementDescription.text}");
-			}
-			if (frame == 10)
-				Console.WriteLine($"J3 t={Time.time:F1} profile saved {File.GetLastWriteTime(Path.Combine(Application.persistentDataPath, "PlayerProfile.xml")):T}, totals distance {PlayerProfile.m_fTotalDistance}, tornados {PlayerProfile.m_iTotalTornados}, wind {PlayerProfile.m_iTotalWind}, stars {PlayerProfile.m_iTotalStars}; reached: {string.Join(", ", PlayerProfile.m_arrayAchievements.Where(a => a.bAchieved).Select(a => a.strID()))}");
-			if (frame % 5 == 0 && frame <= 65)
-				Console.WriteLine($"J5 t={Time.time:F1} cannon pitch {scene.turret.m_transCannon.localEulerAngles.x:F0}, bullets in flight: {string.Join(" ", bullets.Where(b => b.gameObject.activeSelf).Select(b => b.transform.position))}");
-			foreach (Bullet bullet in bullets.Where(b => b.gameObject.activeSelf && (b.transform.position - scene.player.transform.position).magnitude < 0.5f))
-			{
-				Console.WriteLine($"J5 t={Time.time:F1} a bullet hits the player at {bullet.transform.position}");
+				Say("J5", "a bullet hits the player");
 				bullet.gameObject.SendMessage("OnTriggerEnter", scene.playerCollider);
 			}
-			if (frame % 5 == 0 && scene.flyerObject.activeSelf)
-				Console.WriteLine($"J6 t={Time.time:F1} flyer at {scene.flyerObject.transform.position}, velocity {scene.flyerBody.velocity}, Y frozen {scene.flyerBody.constraints.HasFlag(RigidbodyConstraints.FreezePositionY)}");
+			if (frame % 5 == 0 && scene.flyerObject.activeSelf) Say("J6", $"flyer at {scene.flyerObject.transform.position}, velocity {scene.flyerBody.velocity}, Y frozen {scene.flyerBody.constraints.HasFlag(RigidbodyConstraints.FreezePositionY)}");
 			if (frame == 50)
 			{
 				// A rock hits the flyer hard and physics turns it back.
 				scene.flyerBody.velocity = -scene.flyerBody.velocity;
 				scene.flyerObject.SendMessage("OnCollisionEnter", new Collision(scene.rock, new Vector3(-20, 0, 0)));
-				Console.WriteLine($"J6 t={Time.time:F1} a rock hits the flyer: active {scene.flyerObject.activeSelf}, constraints {scene.flyerBody.constraints}");
+				Say("J6", $"a rock hits the flyer: active {scene.flyerObject.activeSelf}, constraints {scene.flyerBody.constraints}");
 			}
 			if (frame == 58)
 			{
 				scene.turretObject.SendMessage("OnTriggerExit", scene.playerCollider);
-				Console.WriteLine($"J5 t={Time.time:F1} the player leaves the turret's trigger");
+				Say("J5", "the player leaves the turret's trigger");
 			}
 		}
 
-		// Another device has reached the Facebook post and more wind; GameCircle delivers it.
-		SaveDataPlayer otherDevice = new SaveDataPlayer { m_iTotalWind = 40 };
-		otherDevice.m_listAchievements.Add(new SaveDataAchievement { m_strID = MenuStrings.strAchieveToAndroidID(MenuStrings.enumAchieve.FacebookPostTitle), m_bAchieved = true, m_dateTime = new DateTime(2026, 1, 1) });
-		StringWriter writer = new StringWriter();
-		new XmlSerializer(typeof(SaveDataPlayer)).Serialize(writer, otherDevice);
-		AGSWhispersyncClient.DeliverFromOtherDevice("PlayerProfile", writer.ToString());
-		AchievementDaWindci post = PlayerProfile.m_arrayAchievements.Last();
-		Console.WriteLine($"J8 merged from another device: wind {PlayerProfile.m_iTotalWind}, {post.strID()} {Date(post)}");
+		// Another device has posted on Facebook and caught more wind; GameCircle delivers it.
+		AGSWhispersyncClient.DeliverFromOtherDevice("PlayerProfile", "<SaveDataPlayer><m_iTotalWind>40</m_iTotalWind><m_listAchievements><SaveDataAchievement><m_strID>achievement_facebookposttitle</m_strID><m_bAchieved>true</m_bAchieved><m_dateTime>2026-01-01T00:00:00</m_dateTime></SaveDataAchievement></m_listAchievements></SaveDataPlayer>");
+		Say("J8", $"merged from another device: wind {PlayerProfile.m_iTotalWind}, {State(PlayerProfile.m_arrayAchievements.Last())}");
 	}
 }

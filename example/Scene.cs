@@ -6,7 +6,7 @@ using E = MenuStrings.enumAchieve;
 public class Scene
 {
 	public UIAtlas atlas;
-	public GameObject profile, menu, notice, updater, player, bulletPrefab, turretObject, flyerObject, rock, uiCameraObject, viewportObject;
+	public GameObject profile, menu, notice, updater, player, bulletPrefab, turretObject, flyerObject, rock, viewportObject;
 	public AchievementMenuNGUI achievementMenu;
 	public UpdateAchievements update;
 	public Collider playerCollider;
@@ -120,7 +120,7 @@ public class Scene
 		rock.layer = 8;
 
 		// A UI camera and a viewport camera between two corners.
-		uiCameraObject = Obj("UICamera");
+		GameObject uiCameraObject = Obj("UICamera");
 		Camera uiCamera = Add<Camera>(uiCameraObject);
 		uiCamera.orthographicSize = 1;
 		viewportObject = Obj("ViewportCamera");

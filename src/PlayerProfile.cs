@@ -14,9 +14,8 @@ public static class PlayerProfile
 	public static int m_iStars;
 
 	/// <summary>
-	/// An achievement not yet reached takes its progress from its total (kinds without a total keep
-	/// the progress set from outside); reaching m_iCondition achieves it today and shows its
-	/// notice. Returns true only when it was newly reached.
+	/// An achievement not yet reached takes its progress from its total, if its kind has one; at
+	/// m_iCondition it is achieved today and its notice shown. True only when newly reached.
 	/// </summary>
 	public static bool updateAchievement(int _iIndex)
 	{
@@ -54,7 +53,7 @@ public static class PlayerProfile
 	}
 
 	/// <summary>
-	/// Puts saved data back into the profile; null (nothing saved yet) leaves it as it is.
+	/// Puts saved data back into the profile; null (nothing saved) leaves it as it is.
 	/// </summary>
 	public static void pasteData(SaveDataPlayer _saveData)
 	{

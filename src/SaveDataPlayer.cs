@@ -29,17 +29,13 @@ public class SaveDataPlayer : IMergeable<SaveDataPlayer>
 		merged.m_iTotalTornados = System.Math.Max(m_iTotalTornados, _other.m_iTotalTornados);
 		merged.m_iTotalWind = System.Math.Max(m_iTotalWind, _other.m_iTotalWind);
 		merged.m_iTotalStars = System.Math.Max(m_iTotalStars, _other.m_iTotalStars);
-		bool bDiffers = merged.m_fTotalDistance != _other.m_fTotalDistance || merged.m_iTotalTornados != _other.m_iTotalTornados
-			|| merged.m_iTotalWind != _other.m_iTotalWind || merged.m_iTotalStars != _other.m_iTotalStars;
-
 		foreach(SaveDataAchievement achievement in m_listAchievements.Concat(_other.m_listAchievements))
 		{
 			SaveDataAchievement mergedAchievement = merged.findAchievement(achievement.strID());
 			if(mergedAchievement == null)
 			{
-				mergedAchievement = new SaveDataAchievement();
+				merged.m_listAchievements.Add(mergedAchievement = new SaveDataAchievement());
 				mergedAchievement.m_strID = achievement.strID();
-				merged.m_listAchievements.Add(mergedAchievement);
 			}
 			if(achievement.m_bAchieved && (!mergedAchievement.m_bAchieved || achievement.m_dateTime < mergedAchievement.m_dateTime))
 			{
@@ -47,15 +43,10 @@ public class SaveDataPlayer : IMergeable<SaveDataPlayer>
 				mergedAchievement.m_dateTime = achievement.m_dateTime;
 			}
 		}
-		foreach(SaveDataAchievement mergedAchievement in merged.m_listAchievements)
-		{
-			SaveDataAchievement otherAchievement = _other.findAchievement(mergedAchievement.strID());
-			if(otherAchievement == null || otherAchievement.m_bAchieved != mergedAchievement.m_bAchieved || otherAchievement.m_dateTime != mergedAchievement.m_dateTime)
-			{
-				bDiffers = true;
-			}
-		}
-		_bResolved = bDiffers;
+		_bResolved = merged.m_fTotalDistance != _other.m_fTotalDistance || merged.m_iTotalTornados != _other.m_iTotalTornados
+			|| merged.m_iTotalWind != _other.m_iTotalWind || merged.m_iTotalStars != _other.m_iTotalStars
+			|| merged.m_listAchievements.Exists(achievement => _other.findAchievement(achievement.strID()) is not { } otherAchievement
+				|| otherAchievement.m_bAchieved != achievement.m_bAchieved || otherAchievement.m_dateTime != achievement.m_dateTime);
 		return merged;
 	}
 

@@ -1,6 +1,5 @@
-// Stand-in for Amazon GameCircle (sign-in and Whispersync cloud saves): a small working replacement
-// that keeps the cloud in memory. Only the members that src/, the example and the tests call, and
-// one stand-in call, DeliverFromOtherDevice, for a value written on another device.
+// Stand-in for Amazon GameCircle (sign-in and Whispersync cloud saves), keeping the cloud in memory:
+// the members that src/ calls, and DeliverFromOtherDevice for a value written on another device.
 using System;
 using System.Collections.Generic;
 
@@ -24,8 +23,7 @@ public static class AGSWhispersyncClient
 
 	internal static void Uploaded() => OnDataUploadedToCloudEvent?.Invoke();
 
-	// Stand-in only: the cloud receives a value written on another device; a delivery with a fail
-	// reason does not arrive.
+	// A delivery with a fail reason does not arrive.
 	public static void DeliverFromOtherDevice(string _strName, string _strValue, string _strFailReason = null)
 	{
 		if (_strFailReason != null)

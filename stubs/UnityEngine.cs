@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine: only the members that src/, the example and the tests call. Not
-// the engine itself: no physics, rendering or scenes. Engine.Step is its frame.
+// Stand-in for the Unity engine, with the members that src/, the example and the tests call.
+// Engine.Step is its frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,26 +14,30 @@ namespace UnityEngine
 	{
 		public virtual string name { get; set; }
 
-		public static Object Instantiate(Object original) => Instantiate(original, null, null);
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Instantiate(original, (Vector3?)position, rotation);
-
 		// Clones the object's tree and points references inside the tree at the copies.
-		static Object Instantiate(Object original, Vector3? position, Quaternion? rotation)
+		public static Object Instantiate(Object original)
 		{
-			GameObject root = original as GameObject ?? ((Component)original).gameObject;
 			var copies = new Dictionary<Object, Object>();
-			GameObject copy = root.CopyTree(null, copies);
+			(original as GameObject ?? ((Component)original).gameObject).CopyTree(null, copies);
 			foreach (Component component in copies.Values.OfType<Component>())
 				for (Type t = component.GetType(); t != typeof(Object); t = t.BaseType)
-					foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					foreach (FieldInfo field in t.GetFields(c_flags))
 						if (field.GetValue(component) is Object target && copies.TryGetValue(target, out Object inTree))
 							field.SetValue(component, inTree);
-			if (position != null) copy.transform.position = position.Value;
-			if (rotation != null) copy.transform.rotation = rotation.Value;
-			copy.Notify(copy.Live);
+			foreach (GameObject copy in copies.Values.OfType<GameObject>()) copy.Notify(copy.activeSelf);
 			return copies[original];
 		}
+
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		{
+			Object copy = Instantiate(original);
+			Transform transform = (copy as GameObject ?? ((Component)copy).gameObject).transform;
+			transform.position = position;
+			transform.rotation = rotation;
+			return copy;
+		}
+
+		internal const BindingFlags c_flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 	}
 
 	public class GameObject : Object
@@ -51,22 +55,15 @@ namespace UnityEngine
 			s_all.Add(this);
 		}
 
-		internal bool Live => activeSelf && (transform.parent == null || transform.parent.gameObject.Live);
-
 		public void SetActive(bool value)
 		{
-			if (value == activeSelf) return;
-			bool wasLive = Live;
-			activeSelf = value;
-			if (Live != wasLive) Notify(Live);
+			if (value != activeSelf) Notify(activeSelf = value);
 		}
 
-		// Awake and OnEnable, or OnDisable, on this object and its active children.
-		internal void Notify(bool live)
+		// Awake and OnEnable, or OnDisable.
+		internal void Notify(bool active)
 		{
-			foreach (MonoBehaviour behaviour in m_components.OfType<MonoBehaviour>().ToArray()) behaviour.SetLive(live);
-			for (int i = 0; i < transform.childCount; i++)
-				if (transform.GetChild(i).gameObject.activeSelf) transform.GetChild(i).gameObject.Notify(live);
+			foreach (MonoBehaviour behaviour in m_components.OfType<MonoBehaviour>().ToArray()) behaviour.SetLive(active);
 		}
 
 		public T AddComponent<T>() where T : Component, new()
@@ -74,13 +71,13 @@ namespace UnityEngine
 			T component = new T();
 			component.m_gameObject = this;
 			m_components.Add(component);
-			if (component is MonoBehaviour behaviour && transform != null && Live) behaviour.SetLive(true);
+			if (component is MonoBehaviour behaviour && activeSelf) behaviour.SetLive(true);
 			return component;
 		}
 
 		public T GetComponent<T>() => m_components.OfType<T>().FirstOrDefault();
 		public T[] GetComponents<T>() => m_components.OfType<T>().ToArray();
-		internal IEnumerable<MonoBehaviour> Behaviours => Live ? m_components.OfType<MonoBehaviour>().Where(b => b.m_bEnabled) : Enumerable.Empty<MonoBehaviour>();
+		internal IEnumerable<MonoBehaviour> Behaviours => activeSelf ? m_components.OfType<MonoBehaviour>().Where(b => b.m_bEnabled) : Enumerable.Empty<MonoBehaviour>();
 
 		public void SendMessage(string methodName, object value)
 		{
@@ -150,17 +147,16 @@ namespace UnityEngine
 		{
 			for (Type t = GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
 			{
-				MethodInfo method = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				MethodInfo method = t.GetMethod(methodName, c_flags);
 				if (method == null) continue;
-				try { method.Invoke(this, method.GetParameters().Length == 0 ? null : args); }
-				catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Throw(e.InnerException); }
+				method.Invoke(this, method.GetParameters().Length == 0 ? null : args);
 				return;
 			}
 		}
 
 		internal void Frame(string methodName)
 		{
-			if (!gameObject.Live || !m_bEnabled) return;
+			if (!m_bEnabled) return;
 			if (!m_bStarted) { m_bStarted = true; Call("Start"); }
 			if (methodName == null) Resume();
 			else Call(methodName);
@@ -185,7 +181,7 @@ namespace UnityEngine
 		{
 			if (!routine.m_enumerator.MoveNext()) { m_routines.Remove(routine); return; }
 			routine.m_iFrame = Engine.s_iFrame;
-			routine.m_fResume = Time.time + ((routine.m_enumerator.Current as WaitForSeconds)?.m_fSeconds ?? 0);
+			routine.m_fResume = Time.time + ((routine.m_enumerator.Current as WaitForSeconds)?.seconds ?? 0);
 		}
 	}
 
@@ -201,7 +197,7 @@ namespace UnityEngine
 			MonoBehaviour[] behaviours = GameObject.s_all.SelectMany(g => g.Behaviours).ToArray();
 			foreach (MonoBehaviour behaviour in behaviours) behaviour.Frame("Update");
 			foreach (MonoBehaviour behaviour in behaviours) behaviour.Frame(null);
-			foreach (Rigidbody body in GameObject.s_all.Where(g => g.Live).SelectMany(g => g.GetComponents<Rigidbody>()))
+			foreach (Rigidbody body in GameObject.s_all.Where(g => g.activeSelf).SelectMany(g => g.GetComponents<Rigidbody>()))
 			{
 				Vector3 move = body.velocity * deltaTime;
 				if ((body.constraints & RigidbodyConstraints.FreezePositionY) != 0) move.y = 0;
@@ -224,13 +220,9 @@ namespace UnityEngine
 			get => m_parent;
 			set
 			{
-				Vector3 worldPosition = position;
-				Quaternion worldRotation = rotation;
 				m_parent?.m_children.Remove(this);
 				m_parent = value;
 				value?.m_children.Add(this);
-				position = worldPosition;
-				rotation = worldRotation;
 			}
 		}
 
@@ -246,16 +238,14 @@ namespace UnityEngine
 			set => localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value;
 		}
 
-		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
+		public Vector3 localEulerAngles => localRotation.eulerAngles;
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public int childCount => m_children.Count;
 		public Transform GetChild(int index) => m_children[index];
 	}
 
-	public struct Vector3
+	public record struct Vector3(float x, float y, float z)
 	{
-		public float x, y, z;
-		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 		public static Vector3 zero => new Vector3(0, 0, 0);
 		public static Vector3 one => new Vector3(1, 1, 1);
 		public static Vector3 up => new Vector3(0, 1, 0);
@@ -278,11 +268,7 @@ namespace UnityEngine
 		public override string ToString() => FormattableString.Invariant($"({x:F1}, {y:F1}, {z:F1})");
 	}
 
-	public struct Vector2
-	{
-		public float x, y;
-		public Vector2(float x, float y) { this.x = x; this.y = y; }
-	}
+	public record struct Vector2(float x, float y);
 
 	public struct Quaternion
 	{
@@ -353,17 +339,9 @@ namespace UnityEngine
 	public record struct Rect(float x, float y, float width, float height);
 	public record struct Color(float r, float g, float b, float a);
 
-	public class WaitForSeconds
-	{
-		internal float m_fSeconds;
-		public WaitForSeconds(float seconds) { m_fSeconds = seconds; }
-	}
+	public record WaitForSeconds(float seconds);
 
-	public struct Keyframe
-	{
-		public float time, value;
-		public Keyframe(float time, float value) { this.time = time; this.value = value; }
-	}
+	public record struct Keyframe(float time, float value);
 
 	public class AnimationCurve
 	{
@@ -408,12 +386,7 @@ namespace UnityEngine
 
 	public class Collider : Component { }
 
-	public class Collision
-	{
-		public GameObject gameObject;
-		public Vector3 relativeVelocity;
-		public Collision(GameObject gameObject, Vector3 relativeVelocity) { this.gameObject = gameObject; this.relativeVelocity = relativeVelocity; }
-	}
+	public record Collision(GameObject gameObject, Vector3 relativeVelocity);
 
 	[Flags]
 	public enum RigidbodyConstraints { None = 0, FreezePositionY = 4, FreezeRotationX = 16, FreezeRotationZ = 64 }
