@@ -77,7 +77,7 @@ namespace UnityEngine
 
 		public T GetComponent<T>() => m_components.OfType<T>().FirstOrDefault();
 		public T[] GetComponents<T>() => m_components.OfType<T>().ToArray();
-		internal IEnumerable<MonoBehaviour> Behaviours => activeSelf ? m_components.OfType<MonoBehaviour>().Where(b => b.m_bEnabled) : Enumerable.Empty<MonoBehaviour>();
+		internal IEnumerable<MonoBehaviour> Behaviours => m_components.OfType<MonoBehaviour>().Where(b => b.m_bEnabled);
 
 		public void SendMessage(string methodName, object value)
 		{
