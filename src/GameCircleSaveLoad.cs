@@ -126,7 +126,7 @@ public static class GameCircleSaveLoad
 	private static void mergeLocalAndCloud<T>(string _strName, DelAfterMerge<T> _delAfterMerge) where T : class
 	{
 		bool bOverride = m_liStrOverride.Contains(_strName);
-		AGSSyncableDeveloperString mergeData = gameData.getDeveloperString(_strName);
+		using AGSSyncableDeveloperString mergeData = gameData.getDeveloperString(_strName);
 		// Merge only runs when a value exists and differs from the cloud.
 		if(mergeData.isSet() && mergeData.inConflict())
 		{
@@ -213,8 +213,8 @@ public static class GameCircleSaveLoad
 			else
 			{
 				Debug.Log("???????????LOCAL DATA IS NULL???????????");
-				mergeableLocalData = default(T) as IMergeable<T>;
-				data = mergeableLocalData.getDefaultData();
+				mergeableLocalData = typeof(IMergeable<T>).IsAssignableFrom(typeof(T)) ? (IMergeable<T>)System.Activator.CreateInstance<T>() : null;
+				data = mergeableLocalData != null ? mergeableLocalData.getDefaultData() : m_localData;
 			}
 			
 			if(bResolveAvhieved || m_bForceSync)

@@ -238,6 +238,8 @@ public class Tests : IDisposable
 		Assert.Equal(2, SaveLoad.Load<SaveDataPlayer>("PlayerProfile").m_iTotalTornados);
 		GameCircleSaveLoad.SaveCloudToLocalFile<SaveDataPlayer>("PlayerProfile", "Copy");
 		Assert.Equal(2, SaveLoad.Load<SaveDataPlayer>("Copy").m_iTotalTornados);
+		GameCircleSaveLoad.MergeAndSave<SaveDataPlayer>(null, "Blank", data => merged = data);
+		Assert.Equal(0, merged.m_iTotalWind);
 		StringWriter log = new StringWriter();
 		Console.SetOut(log);
 		AGSWhispersyncClient.DeliverFromOtherDevice("PlayerProfile", "", "offline");
