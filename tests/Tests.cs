@@ -56,7 +56,7 @@ public class Tests : IDisposable
 	}
 
 	[Fact]
-	public void J1_AchievementTakesFlagAndDateFromSaveData()
+	public void AchievementTakesFlagAndDateFromSaveData()
 	{
 		AchievementWind wind = new GameObject("Wind").AddComponent<AchievementWind>();
 		wind.m_enumStringTitle = E.WindTitle;
@@ -68,7 +68,7 @@ public class Tests : IDisposable
 	}
 
 	[Fact]
-	public void J2_MenuMakesOneRowPerAchievement_StatusAndGreyOnlyWhereDue()
+	public void MenuMakesOneRowPerAchievement_StatusAndGreyOnlyWhereDue()
 	{
 		Scene scene = Load();
 		PlayerProfile.m_arrayAchievements[0].iProgress = 3;
@@ -85,7 +85,7 @@ public class Tests : IDisposable
 	}
 
 	[Fact]
-	public void J3_UpdateMovesCountersChecksAchievementsAndSaves()
+	public void UpdateMovesCountersChecksAchievementsAndSaves()
 	{
 		Load();
 		InGameStats.m_fTotalDistance = 150;
@@ -111,7 +111,7 @@ public class Tests : IDisposable
 	}
 
 	[Fact]
-	public void J4_NoticesShowAndHideOneAtATime()
+	public void NoticesShowAndHideOneAtATime()
 	{
 		Scene scene = Load();
 		scene.update.ShowAchievement(PlayerProfile.m_arrayAchievements[0]);
@@ -128,7 +128,7 @@ public class Tests : IDisposable
 	}
 
 	[Fact]
-	public void J5_TurretTurnsRaisesCannonAndFiresPooledBulletAtPlayer()
+	public void TurretTurnsRaisesCannonAndFiresPooledBulletAtPlayer()
 	{
 		Scene scene = Load();
 		AimingAI turret = scene.turret;
@@ -174,7 +174,7 @@ public class Tests : IDisposable
 	}
 
 	[Fact]
-	public void J6_FlyerRisesChasesAndIsSwitchedOffByHardHit()
+	public void FlyerRisesChasesAndIsSwitchedOffByHardHit()
 	{
 		Scene scene = Load();
 		Transform flyer = scene.flyer.transform, player = scene.player.transform;
@@ -215,7 +215,7 @@ public class Tests : IDisposable
 	}
 
 	[Fact]
-	public void J7_ViewportFitsCameraBetweenCorners_UntouchedWhileCornerMissing()
+	public void ViewportFitsCameraBetweenCorners_UntouchedWhileCornerMissing()
 	{
 		Scene scene = Load();
 		Engine.Step(0.1f);
@@ -229,7 +229,7 @@ public class Tests : IDisposable
 	}
 
 	[Fact]
-	public void J8_CloudSaveLoadMergeAndCopyToLocal()
+	public void CloudSaveLoadMergeAndCopyToLocal()
 	{
 		GameCircleSaveLoad.Save(Data(5), "PlayerProfile");
 		SaveDataPlayer merged = null;
@@ -313,7 +313,7 @@ public class Tests : IDisposable
 	}
 
 	[Fact]
-	public void J9_StartRestoresSavedProfile()
+	public void StartRestoresSavedProfile()
 	{
 		SaveLoad.Save(Data(6, 0, (E.DistanceTitle, true, s_early)), "PlayerProfile", true);
 		Load();
