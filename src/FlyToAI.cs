@@ -104,11 +104,11 @@ public class FlyToAI : GameMonoBehaviour
 	{
 		if((c_flagHitDamage & (1 << _collision.gameObject.layer)) != 0)
 		{
-			float fColisionPower = _collision.relativeVelocity.magnitude;
+			float fCollisionPower = _collision.relativeVelocity.magnitude;
 			
 			// Damage needs both a hard hit and a sharp change in heading larger than
 			// m_fDamgeVelocityAngle degrees.
-			if(fColisionPower > m_fMinCollision && Vector3.Angle(m_v3OldVelocity, m_rigidThis.velocity) > m_fDamgeVelocityAngle)
+			if(fCollisionPower > m_fMinCollision && Vector3.Angle(m_v3OldVelocity, m_rigidThis.velocity) > m_fDamgeVelocityAngle)
 			{
 				execute();
 			}

@@ -85,8 +85,8 @@ public static class GameCircleSaveLoad
 		T loadedData;
 		if(AGSClient.IsServiceReady())
 		{	
-			string[] iPlayerStateObjectKeys = new string[gameData.getDeveloperStringKeys().Count];
-			gameData.getDeveloperStringKeys().CopyTo(iPlayerStateObjectKeys);
+			string[] arrayStrKeys = new string[gameData.getDeveloperStringKeys().Count];
+			gameData.getDeveloperStringKeys().CopyTo(arrayStrKeys);
 			
 			using(AGSSyncableDeveloperString dataObject =  gameData.getDeveloperString(_strFileName))
 			{
@@ -205,10 +205,10 @@ public static class GameCircleSaveLoad
 		{
 			T data;
 			IMergeable<T> mergeableLocalData = m_localData as IMergeable<T>;
-			bool bResolveAvhieved = false;			
+			bool bResolveAchieved = false;			
 			if(mergeableLocalData != null)
 			{
-				data = mergeableLocalData.mergeData(_cloudData, ref bResolveAvhieved);
+				data = mergeableLocalData.mergeData(_cloudData, ref bResolveAchieved);
 			}
 			else
 			{
@@ -217,7 +217,7 @@ public static class GameCircleSaveLoad
 				data = mergeableLocalData != null ? mergeableLocalData.getDefaultData() : m_localData;
 			}
 			
-			if(bResolveAvhieved || m_bForceSync)
+			if(bResolveAchieved || m_bForceSync)
 			{
 				GameCircleSaveLoad.Save<T>(data, m_strName, false);
 			}
